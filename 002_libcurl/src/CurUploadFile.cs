@@ -31,7 +31,7 @@ public class CurUploadFile : ECurl
     {
         if (sendProgressAction != null || downProgressAction != null)
         {
-            curl_easy_setopt(easy, Option.NOPROGRESS, 0L);
+            curl_easy_setopt(easy, CURLOPT.NOPROGRESS, 0L);
             // Unlike the other clients, this reports every tick, including repeated unchanged
             // values.
             _xferInfoCallback = (clientp, dltotal, dlnow, ultotal, ulnow) =>
@@ -42,8 +42,8 @@ public class CurUploadFile : ECurl
                     downProgressAction((long)dltotal, (long)dlnow);
                 return 0;
             };
-            curl_easy_setopt(easy, Option.XFERINFOFUNCTION, _xferInfoCallback);
-            curl_easy_setopt(easy, Option.XFERINFODATA, IntPtr.Zero);
+            curl_easy_setopt(easy, CURLOPT.XFERINFOFUNCTION, _xferInfoCallback);
+            curl_easy_setopt(easy, CURLOPT.XFERINFODATA, IntPtr.Zero);
         }
 
         return this;

@@ -47,8 +47,8 @@ public class CurlDownloadFile : ECurl
             // Storing the delegate in a field keeps it reachable while native code holds the
             // function pointer.
             body_callback = bodyCallbackToFile;
-            curl_easy_setopt(easy, Option.WRITEFUNCTION, body_callback);
-            curl_easy_setopt(easy, Option.WRITEDATA, GCHandle.ToIntPtr(fileHandle));
+            curl_easy_setopt(easy, CURLOPT.WRITEFUNCTION, body_callback);
+            curl_easy_setopt(easy, CURLOPT.WRITEDATA, GCHandle.ToIntPtr(fileHandle));
 
             var curl_code = curl_easy_perform(easy);
             var http_code = GetStatusCode();
@@ -121,7 +121,7 @@ public class CurlDownloadFile : ECurl
         if (sendProgressAction is not null || downProgressAction is not null)
         {
             // curl only calls the transfer-info callback when NOPROGRESS is 0.
-            curl_easy_setopt(easy, Option.NOPROGRESS, 0L);
+            curl_easy_setopt(easy, CURLOPT.NOPROGRESS, 0L);
             
             _xferInfoCallback = (clientp, dltotal, dlnow, ultotal, ulnow) =>
             {
@@ -143,7 +143,7 @@ public class CurlDownloadFile : ECurl
                     if (dlnow > 0 && dltotal == 0 && download_file_size == -2)
                     {
                         long dfs = -1;
-                        int code = curl_easy_getinfo(easy, CurlInfo.CONTENT_LENGTH_DOWNLOAD_T, out dfs);
+                        int code = curl_easy_getinfo(easy, CURLINFO.CONTENT_LENGTH_DOWNLOAD_T, out dfs);
                         if (code == 0 && dfs > 0)
                         {
                             download_file_size = dfs;
@@ -162,10 +162,9 @@ public class CurlDownloadFile : ECurl
                         }
                         else if (_speedSw.ElapsedMilliseconds >= 1000)
                         {
-                            // Bytes since the last sample, in MiB; 3,145,728 bytes over a window
-                            // gives 3.0. It is not divided by elapsed time, so a 1.5 s window
-                            // still reports the raw byte delta.
-                            double mbytesps = ((dlnow - _speedPrevBytes) / (1024.0 * 1024.0));
+                            // Bytes since the last sample, in MiB, divided by the window's seconds;
+                            // 3,145,728 bytes over a 1.5 s window gives 2.0.
+                            double mbytesps = ((dlnow - _speedPrevBytes) / (1024.0 * 1024.0)) / _speedSw.Elapsed.TotalSeconds;
                             speedAction?.Invoke(mbytesps);
                             _speedPrevBytes = dlnow;
                             _speedSw.Restart();
@@ -175,8 +174,8 @@ public class CurlDownloadFile : ECurl
                 // A non-zero return would make curl abort the transfer.
                 return 0;
             };
-            curl_easy_setopt(easy, Option.XFERINFOFUNCTION, _xferInfoCallback);
-            curl_easy_setopt(easy, Option.XFERINFODATA, IntPtr.Zero);
+            curl_easy_setopt(easy, CURLOPT.XFERINFOFUNCTION, _xferInfoCallback);
+            curl_easy_setopt(easy, CURLOPT.XFERINFODATA, IntPtr.Zero);
         }
 
         return this;

@@ -29,8 +29,8 @@ public class CurlRequest : ECurl
 
     public ECurl SetUserAgent(string value)
     {
-        // The byte array lacks a trailing zero.
-        curl_easy_setopt(easy, Option.USERAGENT, Encoding.UTF8.GetBytes(value));
+        // libcurl reads a C string, so the byte array ends with a zero.
+        curl_easy_setopt(easy, CURLOPT.USERAGENT, Encoding.UTF8.GetBytes(value + "\0"));
         return this;
     }
 
@@ -38,9 +38,9 @@ public class CurlRequest : ECurl
     {
         BuildHeader();
         _body_callback = bodyCallback;
-        curl_easy_setopt(easy, Option.WRITEFUNCTION, _body_callback);
+        curl_easy_setopt(easy, CURLOPT.WRITEFUNCTION, _body_callback);
         // bodyCallback writes to responseBody directly, so no userdata pointer is needed.
-        curl_easy_setopt(easy, Option.WRITEDATA, IntPtr.Zero);
+        curl_easy_setopt(easy, CURLOPT.WRITEDATA, IntPtr.Zero);
 
         var CURLce = curl_easy_perform(easy);
 
@@ -58,12 +58,12 @@ public class CurlRequest : ECurl
     {
         BuildHeader();
         _body_callback = bodyCallback;
-        curl_easy_setopt(easy, Option.WRITEFUNCTION, _body_callback);
-        curl_easy_setopt(easy, Option.WRITEDATA, IntPtr.Zero);
+        curl_easy_setopt(easy, CURLOPT.WRITEFUNCTION, _body_callback);
+        curl_easy_setopt(easy, CURLOPT.WRITEDATA, IntPtr.Zero);
         if (postBytes == null)
             postBytes = Array.Empty<byte>();
         // 重定向时保持 POST 方式
-        curl_easy_setopt(easy, Option.POSTREDIR, 3L);
+        curl_easy_setopt(easy, CURLOPT.POSTREDIR, 3L);
         // The unmanaged copy must outlive curl_easy_perform, because POSTFIELDS does not copy the
         // data.
         var ptr = Marshal.AllocHGlobal(postBytes.Length);
@@ -71,9 +71,9 @@ public class CurlRequest : ECurl
         {
             Marshal.Copy(postBytes, 0, ptr, postBytes.Length);
             // 设置POST数据
-            curl_easy_setopt(easy, Option.POSTFIELDS, ptr);
+            curl_easy_setopt(easy, CURLOPT.POSTFIELDS, ptr);
             // An explicit size lets binary data containing zero bytes be sent in full.
-            curl_easy_setopt(easy, Option.POSTFIELDSIZE, postBytes.Length);
+            curl_easy_setopt(easy, CURLOPT.POSTFIELDSIZE, postBytes.Length);
             // 执行请求
             var CURLce = curl_easy_perform(easy);
             // 读取响应体
@@ -96,21 +96,21 @@ public class CurlRequest : ECurl
     {
         BuildHeader();
         _body_callback = bodyCallback;
-        curl_easy_setopt(easy, Option.WRITEFUNCTION, _body_callback);
-        curl_easy_setopt(easy, Option.WRITEDATA, IntPtr.Zero);
+        curl_easy_setopt(easy, CURLOPT.WRITEFUNCTION, _body_callback);
+        curl_easy_setopt(easy, CURLOPT.WRITEDATA, IntPtr.Zero);
         if (putBytes == null)
             putBytes = Array.Empty<byte>();
 
         // 设置请求方式 PUT
-        curl_easy_setopt(easy, Option.CUSTOMREQUEST, Encoding.ASCII.GetBytes("PUT"));
+        curl_easy_setopt(easy, CURLOPT.CUSTOMREQUEST, Encoding.ASCII.GetBytes("PUT\0"));
 
         // 设置请求体
         var ptr = Marshal.AllocHGlobal(putBytes.Length);
         try
         {
             Marshal.Copy(putBytes, 0, ptr, putBytes.Length);
-            curl_easy_setopt(easy, Option.POSTFIELDS, ptr);
-            curl_easy_setopt(easy, Option.POSTFIELDSIZE, putBytes.Length);
+            curl_easy_setopt(easy, CURLOPT.POSTFIELDS, ptr);
+            curl_easy_setopt(easy, CURLOPT.POSTFIELDSIZE, putBytes.Length);
 
             // 执行请求
             var CURLce = curl_easy_perform(easy);
@@ -165,7 +165,7 @@ public class CurlRequest : ECurl
     {
         if (sendProgressAction != null || downProgressAction != null)
         {
-            curl_easy_setopt(easy, Option.NOPROGRESS, 0L);
+            curl_easy_setopt(easy, CURLOPT.NOPROGRESS, 0L);
             // Callbacks fire only when a counter changes, not on every tick from curl.
             _xferInfoCallback = (clientp, dltotal, dlnow, ultotal, ulnow) =>
             {
@@ -181,8 +181,8 @@ public class CurlRequest : ECurl
                 }
                 return 0;
             };
-            curl_easy_setopt(easy, Option.XFERINFOFUNCTION, _xferInfoCallback);
-            curl_easy_setopt(easy, Option.XFERINFODATA, IntPtr.Zero);
+            curl_easy_setopt(easy, CURLOPT.XFERINFOFUNCTION, _xferInfoCallback);
+            curl_easy_setopt(easy, CURLOPT.XFERINFODATA, IntPtr.Zero);
         }
         return this;
     }

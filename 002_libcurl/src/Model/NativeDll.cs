@@ -39,6 +39,17 @@ namespace lib_curl.Model
         public const int CURLSHOPT_LOCKFUNC = 3;
         public const int CURLSHOPT_UNLOCKFUNC = 4;
         public const int CURLSHOPT_USERDATA = 5;
+
+        /// <summary>
+        /// CURLSHoption numbers for curl_share_setopt.
+        /// </summary>
+        public static class CURLSHoption
+        {
+            public const int SHARE = CURLSHOPT_SHARE;
+            public const int LOCKFUNC = CURLSHOPT_LOCKFUNC;
+            public const int UNLOCKFUNC = CURLSHOPT_UNLOCKFUNC;
+            public const int USERDATA = CURLSHOPT_USERDATA;
+        }
         public const int CURLOPT_SSL_VERIFYPEER = 64;
         public const int CURLOPT_SSL_VERIFYHOST = 81;
         public const int CURLOPT_PROXY_SSL_VERIFYPEER = 248;

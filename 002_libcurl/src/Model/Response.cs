@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using lib_curl.Model.EasyCode;
 
 namespace lib_curl.Model
 {
