@@ -4,6 +4,7 @@ using static lib_curl.Model.NativeDll;
 using System.IO;
 using System.Runtime;
 using System.Runtime.InteropServices;
+using System.Text;
 
 
 namespace lib_curl;
@@ -24,6 +25,37 @@ public class CurUploadFile : ECurl
 
     public CurUploadFile(string url) : base(url)
     {
+    }
+
+    /// <summary>
+    /// Posts the form's fields and files as multipart/form-data; names, values and file names go as UTF-8.
+    /// </summary>
+    public Response UploadFile(MultipartFormData formData)
+    {
+        BuildHeader();
+        if (_mime != IntPtr.Zero) curl_mime_free(_mime);
+        _mime = curl_mime_init(easy);
+        foreach (var parameter in formData.GetParameters())
+        {
+            var part = curl_mime_addpart(_mime);
+            curl_mime_name(part, Encoding.UTF8.GetBytes(parameter.name + "\0"));
+            var value = Encoding.UTF8.GetBytes(parameter.value);
+            curl_mime_data(part, value, (nuint)value.Length);
+        }
+        foreach (var file in formData.GetMimeFromFiles())
+        {
+            var part = curl_mime_addpart(_mime);
+            curl_mime_name(part, Encoding.UTF8.GetBytes(file.name + "\0"));
+            curl_mime_filedata(part, file.file_path);
+            curl_mime_filename(part, Encoding.UTF8.GetBytes(file.filename + "\0"));
+        }
+        curl_easy_setopt(easy, CURLOPT.MIMEPOST, _mime);
+        _body_callback = BodyCallbackToMemory;
+        curl_easy_setopt(easy, CURLOPT.WRITEFUNCTION, _body_callback);
+        curl_easy_setopt(easy, CURLOPT.WRITEDATA, IntPtr.Zero);
+
+        var CURLce = curl_easy_perform(easy);
+        return Response.response(CURLce, GetStatusCode(), GetDelayTime(), responseHeaders.ToString(), _responseBody.ToArray());
     }
 
     public CurUploadFile SetProgressAction(Action<long, long>? sendProgressAction,
@@ -67,6 +99,34 @@ public class CurUploadFile : ECurl
         catch
         {
             return IntPtr.Zero;
+        }
+    }
+
+    /// <summary>
+    /// Frees the MIME form and the body stream once, then the base releases the easy handle.
+    /// </summary>
+    protected override void Dispose(bool disposing)
+    {
+        if (_disposedUpload) return;
+
+        try
+        {
+            if (_mime != IntPtr.Zero)
+            {
+                curl_mime_free(_mime);
+                _mime = IntPtr.Zero;
+            }
+            if (disposing)
+            {
+                _responseBody?.Dispose();
+                _body_callback = null;
+                _xferInfoCallback = null;
+            }
+        }
+        finally
+        {
+            _disposedUpload = true;
+            base.Dispose(disposing);
         }
     }
 }

@@ -1,4 +1,4 @@
-// lib_curl's example: a GET, a POST, a PUT and a download against the server given as the argument.
+// lib_curl's example: a GET, a POST, a PUT, a download and an upload against the server given as the argument.
 using System;
 using System.IO;
 using System.Text;
@@ -39,4 +39,15 @@ using (var download = new CurlDownloadFile(baseUrl + "/file?bytes=3145728&rate=1
     var response = download.DownloadFile(path);
     Console.WriteLine();
     Console.WriteLine($"== download: status {response.status}, ok {response.isSuccessFull}, {path} is {new FileInfo(path).Length} bytes");
+}
+
+var uploadPath = Path.Combine(Path.GetTempPath(), "CurlExample", "upload.txt");
+File.WriteAllText(uploadPath, "file content to upload");
+using (var upload = new CurUploadFile(baseUrl + "/upload"))
+{
+    var form = new MultipartFormData();
+    form.appendParameter("title", "example");
+    form.appendFile("file", uploadPath, "upload.txt");
+    upload.SetProgressAction((total, now) => { }, null);
+    print("upload", upload.UploadFile(form));
 }
