@@ -303,9 +303,11 @@ namespace RichTextBoxLib
                     // Emoji names go into the text buffer, so an emoji stays inside the
                     // surrounding text item, while an image or file flushes the buffer and becomes
                     // its own item. The pointer then steps one symbol forward, into the element,
-                    // so any content inside it is still visited.
+                    // so any content inside it is still visited. The element here is the
+                    // InlineUIContainer, so the control is its child.
                     case TextPointerContext.ElementStart:
                         var element = current.GetAdjacentElement(LogicalDirection.Forward);
+                        if (element is InlineUIContainer inline) element = inline.Child;
                         if (element is emoji_ emojiControl)
                         {
                             sb.Append(emojiControl.emojiName);
@@ -344,10 +346,10 @@ namespace RichTextBoxLib
                         }
                         break;
                     case TextPointerContext.EmbeddedElement:
-                        var embedded = current.GetAdjacentElement(LogicalDirection.Forward);
-                        // Any BlockUIContainer flushes the buffer so the text before it stays a
-                        // separate item, but only a split child adds a divider item.
-                        if (embedded is BlockUIContainer container)
+                        // The adjacent element here is the control itself, so its container is
+                        // the parent. Any BlockUIContainer flushes the buffer so the text before
+                        // it stays a separate item, but only a split child adds a divider item.
+                        if (current.Parent is BlockUIContainer container)
                         {
                             FlushText();
                             if (container.Child is split)
