@@ -40,7 +40,7 @@ namespace lib_curl
         /// <returns></returns>
         public ECurl DisableCertRevokeCheck()
         {
-            curl_easy_setopt(easy, CURLOPT.SSL_OPTIONS, 1L);
+            curl_easy_setopt(easy, CURLOPT.SSL_OPTIONS, 2L);
             return this;
         }
 
