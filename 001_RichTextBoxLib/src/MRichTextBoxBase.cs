@@ -54,12 +54,12 @@ namespace RichTextBoxLib
         }
         protected List<string>? getClipboard_FilePaths()
         {
-            if (Clipboard.ContainsData(DataFormats.FileDrop) == false)
-            {
-                return null;
-            }
             try
             {
+                if (Clipboard.ContainsData(DataFormats.FileDrop) == false)
+                {
+                    return null;
+                }
                 List<string> files = new List<string>();
                 var filesArray = Clipboard.GetFileDropList();
                 foreach (string filename in filesArray)
@@ -80,9 +80,9 @@ namespace RichTextBoxLib
         }
         protected byte[]? getClipboard_ImageBytes()
         {
-            if (Clipboard.ContainsData(DataFormats.Bitmap) == true)
+            try
             {
-                try
+                if (Clipboard.ContainsData(DataFormats.Bitmap) == true)
                 {
                     // A null image makes BitmapFrame.Create throw, and the catch below turns that
                     // into a null result.
@@ -99,10 +99,10 @@ namespace RichTextBoxLib
                         return bit;
                     }
                 }
-                catch (Exception)
-                {
-                    return null;
-                }
+            }
+            catch (Exception)
+            {
+                return null;
             }
             return null;
         }

@@ -99,8 +99,9 @@ namespace RichTextBoxLib
         }
 
         /// <summary>
-        /// Puts a block element after the caret's paragraph and adds an empty paragraph after it,
-        /// so typing can continue below the block. When the caret is not inside any paragraph, a
+        /// Puts a block element after the caret's paragraph, among that paragraph's own siblings (the
+        /// document, a list item or a table cell), and adds an empty paragraph after it, so typing
+        /// can continue below the block. When the caret is not inside any paragraph, a
         /// new empty one is appended at the document end to anchor the insert.
         /// </summary>
         private void insetBlock(UIElement control)
@@ -126,11 +127,11 @@ namespace RichTextBoxLib
                 tb.CaretPosition = p.ContentEnd;//将光标移动到插入点末尾
                 BlockUIContainer blockUI = new BlockUIContainer(control);
                 blockUI.Margin = new Thickness(0);
-                fd.Blocks.InsertAfter(p, blockUI);
+                p.SiblingBlocks.InsertAfter(p, blockUI);
                 Paragraph rp = new Paragraph();
                 rp.Margin = new Thickness(0);
                 rp.Tag = "*";
-                fd.Blocks.InsertAfter(blockUI, rp);
+                p.SiblingBlocks.InsertAfter(blockUI, rp);
                 tb.CaretPosition = rp.ContentStart;
             }
             finally

@@ -29,7 +29,9 @@ namespace RichTextBoxLib
             richTextBox.CommandBindings.Add(new CommandBinding(ApplicationCommands.Cut, CommandBinding_Cut));
             
             richTextBox.PreviewDragOver += RichTextBox_PreviewDragOver;
-            richTextBox.Drop += RichTextBox_Drop;
+            // The tunnelling PreviewDrop, because the control's own handler marks the bubbling
+            // Drop as handled before any instance handler sees it.
+            richTextBox.PreviewDrop += RichTextBox_Drop;
         }
 
         /// <summary>
@@ -50,7 +52,8 @@ namespace RichTextBoxLib
         }
 
         /// <summary>
-        /// Only string data is inserted, through insert_text so emoji become controls; other
+        /// Only string data is inserted, through insert_text so emoji become controls, and the drop
+        /// is then marked handled so the control does not insert the text a second time; other
         /// dropped data is ignored.
         /// </summary>
         private void RichTextBox_Drop(object? sender, DragEventArgs e)
@@ -61,6 +64,7 @@ namespace RichTextBoxLib
                 if (dropText != null)
                 {
                     this.insert_text(dropText);
+                    e.Handled = true;
                 }
             }
         }

@@ -76,7 +76,7 @@ namespace RichTextBoxLib.utility
                 {
                     return true;
                 }
-                Bitmap originalImage = new Bitmap(filepath);
+                using Bitmap originalImage = new Bitmap(filepath);
 
                 int width = originalImage.Width;
                 int height = originalImage.Height;
@@ -109,12 +109,10 @@ namespace RichTextBoxLib.utility
                     new_height = 5;
                 }
 
-                Bitmap newImage = new Bitmap(originalImage, new_width, new_height);
+                // Both bitmaps are disposed when the try block is left, also when Save throws.
+                using Bitmap newImage = new Bitmap(originalImage, new_width, new_height);
                 // The file is always written as JPEG, whatever extension outpath has.
                 newImage.Save(outpath, ImageFormat.Jpeg);
-
-                newImage.Dispose();
-                originalImage.Dispose();
             }
             catch (Exception)
             {
