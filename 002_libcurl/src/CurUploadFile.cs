@@ -33,6 +33,7 @@ public class CurUploadFile : ECurl
     public Response UploadFile(MultipartFormData formData)
     {
         BuildHeader();
+        _responseBody.SetLength(0);
         if (_mime != IntPtr.Zero) curl_mime_free(_mime);
         _mime = curl_mime_init(easy);
         foreach (var parameter in formData.GetParameters())

@@ -18,8 +18,7 @@ public class CurlRequest : ECurl
     private long old_upload_progress = 0;
     private long old_download_progress = 0;
     /// <summary>
-    /// Never reset between sends, so a second request on the same instance returns both bodies
-    /// concatenated.
+    /// Emptied at the start of each send, so a response holds only its own request's body.
     /// </summary>
     private MemoryStream responseBody = new MemoryStream();
 
@@ -37,6 +36,11 @@ public class CurlRequest : ECurl
     public Response SendGET()
     {
         BuildHeader();
+        responseBody.SetLength(0);
+        // An earlier SendPOST or SendPUT on this handle left its method and freed body behind:
+        // HTTPGET turns the request back into a GET, and a null CUSTOMREQUEST drops "PUT".
+        curl_easy_setopt(easy, CURLOPT.HTTPGET, 1L);
+        curl_easy_setopt(easy, CURLOPT.CUSTOMREQUEST, IntPtr.Zero);
         _body_callback = bodyCallback;
         curl_easy_setopt(easy, CURLOPT.WRITEFUNCTION, _body_callback);
         // bodyCallback writes to responseBody directly, so no userdata pointer is needed.
@@ -57,6 +61,9 @@ public class CurlRequest : ECurl
     public Response SendPOST(byte[]? postBytes = null)
     {
         BuildHeader();
+        responseBody.SetLength(0);
+        // A "PUT" left by an earlier SendPUT on this handle is dropped.
+        curl_easy_setopt(easy, CURLOPT.CUSTOMREQUEST, IntPtr.Zero);
         _body_callback = bodyCallback;
         curl_easy_setopt(easy, CURLOPT.WRITEFUNCTION, _body_callback);
         curl_easy_setopt(easy, CURLOPT.WRITEDATA, IntPtr.Zero);
@@ -95,6 +102,7 @@ public class CurlRequest : ECurl
     public Response SendPUT(byte[]? putBytes = null)
     {
         BuildHeader();
+        responseBody.SetLength(0);
         _body_callback = bodyCallback;
         curl_easy_setopt(easy, CURLOPT.WRITEFUNCTION, _body_callback);
         curl_easy_setopt(easy, CURLOPT.WRITEDATA, IntPtr.Zero);

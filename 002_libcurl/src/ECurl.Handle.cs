@@ -24,10 +24,12 @@ namespace lib_curl
         }
 
         /// <summary>
-        /// Sets Header's entries as "name: value" lines; a list from an earlier send is freed first.
+        /// Sets Header's entries as "name: value" lines; a list from an earlier send is freed first,
+        /// and the response headers an earlier send gathered are cleared.
         /// </summary>
         protected void BuildHeader()
         {
+            responseHeaders.Clear();
             if (headerSlist != IntPtr.Zero)
             {
                 curl_slist_free_all(headerSlist);

@@ -15,6 +15,7 @@ public class HeaderTests
         Assert.Equal("text/plain", header["Content-Type"]);
         Assert.Equal("a=1; b=2; Path=/", header.getCookie());
         Assert.Equal(string.Empty, ResponseHeader.NewResponseHeader("HTTP/1.1 204 No Content").getCookie());
+        Assert.Equal("a=1", ResponseHeader.NewResponseHeader("HTTP/2 200\r\nset-cookie: a=1\r\n").getCookie());
     }
 
     [Fact]

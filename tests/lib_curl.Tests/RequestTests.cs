@@ -54,6 +54,12 @@ public class RequestTests
 
         Assert.StartsWith("PUT /item HTTP/1.1\r\n", response.contentString);
         Assert.EndsWith("\r\n\r\nput body", response.contentString);
+
+        // the same instance again: each send has its own method, body and response
+        Assert.StartsWith("POST /item HTTP/1.1\r\n", request.SendPOST(new byte[] { 1 }).contentString);
+        var get = request.SendGET();
+        Assert.StartsWith("GET /item HTTP/1.1\r\n", get.contentString);
+        Assert.EndsWith("\r\n\r\n", get.contentString);
     }
 
     [Fact]

@@ -17,6 +17,7 @@ namespace lib_curl.Model
         public const int POSTFIELDSIZE = NativeDll.CURLOPT_POSTFIELDSIZE;
         public const int POSTREDIR = 161;
         public const int CUSTOMREQUEST = NativeDll.CURLOPT_CUSTOMREQUEST;
+        public const int HTTPGET = NativeDll.CURLOPT_HTTPGET;
         public const int MIMEPOST = NativeDll.CURLOPT_MIMEPOST;
         public const int NOPROGRESS = NativeDll.CURLOPT_NOPROGRESS;
         public const int XFERINFOFUNCTION = NativeDll.CURLOPT_XFERINFOFUNCTION;

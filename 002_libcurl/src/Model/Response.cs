@@ -59,6 +59,14 @@ namespace lib_curl.Model
     }
     public class ResponseHeader : Dictionary<string, string>
     {
+        /// <summary>
+        /// Header names are case-insensitive in HTTP, and HTTP/2 sends them in lower case, so
+        /// "set-cookie" is found as "Set-Cookie" too.
+        /// </summary>
+        public ResponseHeader() : base(StringComparer.OrdinalIgnoreCase)
+        {
+        }
+
         public static ResponseHeader NewResponseHeader(string contentHeader)
         {
             ResponseHeader item = new ResponseHeader();
