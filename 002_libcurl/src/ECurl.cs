@@ -46,7 +46,9 @@ namespace lib_curl
 
         protected long GetStatusCode()
         {
-            int code = 0;
+            // libcurl writes a C long: 8 bytes on Linux, so an int would be overrun. On Windows it
+            // fills the low 4 bytes of the zeroed long.
+            long code = 0;
             // On failure the CURLcode itself is returned instead of an HTTP status.
             int result = curl_easy_getinfo(easy, CURLINFO.RESPONSE_CODE, out code);
             if (result != 0)
