@@ -2,7 +2,6 @@ using System;
 using lib_curl.Model;
 using static lib_curl.Model.NativeDll;
 using System.IO;
-using System.Runtime;
 using System.Runtime.InteropServices;
 using System.Text;
 
@@ -55,8 +54,8 @@ public class CurUploadFile : ECurl
         curl_easy_setopt(easy, CURLOPT.WRITEFUNCTION, _body_callback);
         curl_easy_setopt(easy, CURLOPT.WRITEDATA, IntPtr.Zero);
 
-        var CURLce = curl_easy_perform(easy);
-        return Response.response(CURLce, GetStatusCode(), GetDelayTime(), responseHeaders.ToString(), _responseBody.ToArray());
+        var curl_code = curl_easy_perform(easy);
+        return Response.response(curl_code, GetStatusCode(), GetDelayTime(), responseHeaders.ToString(), _responseBody.ToArray());
     }
 
     public CurUploadFile SetProgressAction(Action<long, long>? sendProgressAction,
@@ -70,9 +69,9 @@ public class CurUploadFile : ECurl
             _xferInfoCallback = (clientp, dltotal, dlnow, ultotal, ulnow) =>
             {
                 if (sendProgressAction != null)
-                    sendProgressAction((long)ultotal, (long)ulnow);
+                    sendProgressAction(ultotal, ulnow);
                 if (downProgressAction != null)
-                    downProgressAction((long)dltotal, (long)dlnow);
+                    downProgressAction(dltotal, dlnow);
                 return 0;
             };
             curl_easy_setopt(easy, CURLOPT.XFERINFOFUNCTION, _xferInfoCallback);

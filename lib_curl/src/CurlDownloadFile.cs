@@ -142,11 +142,11 @@ public class CurlDownloadFile : ECurl
                     // queried once and cached.
                     if (dlnow > 0 && dltotal == 0 && download_file_size == -2)
                     {
-                        long dfs = -1;
-                        int code = curl_easy_getinfo(easy, CURLINFO.CONTENT_LENGTH_DOWNLOAD_T, out dfs);
-                        if (code == 0 && dfs > 0)
+                        long content_length = -1;
+                        int code = curl_easy_getinfo(easy, CURLINFO.CONTENT_LENGTH_DOWNLOAD_T, out content_length);
+                        if (code == 0 && content_length > 0)
                         {
-                            download_file_size = dfs;
+                            download_file_size = content_length;
                         }
                     }
                     downProgressAction?.Invoke(dltotal, dlnow);

@@ -15,12 +15,12 @@ internal static class CurlGlobal
     private static bool _initialized;
 
     // 共享数据类型：DNS 缓存、SSL 会话、连接池
-    private const int LockDataDns = 3;
+    private const int LockDataDns = NativeDll.CURL_LOCK_DATA_DNS;
     /// <summary>
     /// These are libcurl's CURL_LOCK_DATA values for DNS, SSL session and connection caches.
     /// </summary>
-    private const int LockDataSslSession = 4;
-    private const int LockDataConnect = 5;
+    private const int LockDataSslSession = NativeDll.CURL_LOCK_DATA_SSL_SESSION;
+    private const int LockDataConnect = NativeDll.CURL_LOCK_DATA_CONNECT;
 
     // 全局共享句柄（DNS 缓存 + SSL 会话池）,用共享 SSL Session 铺垫
     internal static IntPtr ShareHandle = IntPtr.Zero;
@@ -28,7 +28,7 @@ internal static class CurlGlobal
     // 共享句柄的回调与数据
     private static NativeDll.LockCallback? _shareLockCb;
     private static NativeDll.UnlockCallback? _shareUnlockCb;
-    private static System.Runtime.InteropServices.GCHandle _shareUserDataHandle;
+    private static GCHandle _shareUserDataHandle;
     // 每类数据专属的锁对象（减少竞争）
     private static System.Collections.Generic.Dictionary<int, object>? _shareLocks;
 
@@ -40,8 +40,7 @@ internal static class CurlGlobal
             if (_initialized) return;
             // 安装 DLL（如果不存在）
             InstallDllIfMissing();
-            var flags = NativeDll.CURL_GLOBAL_ALL;
-            var global_code = NativeDll.curl_global_init(flags);
+            var global_code = NativeDll.curl_global_init(NativeDll.CURL_GLOBAL_ALL);
             // 获取版本信息
             var version = Marshal.PtrToStringAnsi(NativeDll.curl_version());
             // Checked only after curl_version is read; a failed init throws before any share
@@ -66,11 +65,11 @@ internal static class CurlGlobal
                 [LockDataConnect]    = new object()
             };
             // 将锁集合包装到 GCHandle 中，供回调读取
-            _shareUserDataHandle = System.Runtime.InteropServices.GCHandle.Alloc(_shareLocks);
+            _shareUserDataHandle = GCHandle.Alloc(_shareLocks);
 
             // The GCHandle is never freed, so the lock dictionary lives for the rest of the
             // process.
-            var userdata = System.Runtime.InteropServices.GCHandle.ToIntPtr(_shareUserDataHandle);
+            var userdata = GCHandle.ToIntPtr(_shareUserDataHandle);
             // 保存回调委托以防止 GC
             _shareLockCb = ShareLock;
             // Static fields keep both delegates alive as long as curl may call them.
@@ -94,7 +93,7 @@ internal static class CurlGlobal
     {
         try
         {
-            var gch = System.Runtime.InteropServices.GCHandle.FromIntPtr(userptr);
+            var gch = GCHandle.FromIntPtr(userptr);
             // This must be the same dictionary used by ShareUnlock so Enter and Exit pair on one
             // object.
             if (gch.Target is not System.Collections.Generic.Dictionary<int, object> locks) return;
@@ -116,7 +115,7 @@ internal static class CurlGlobal
     {
         try
         {
-            var gch = System.Runtime.InteropServices.GCHandle.FromIntPtr(userptr);
+            var gch = GCHandle.FromIntPtr(userptr);
             if (gch.Target is not System.Collections.Generic.Dictionary<int, object> locks) return;
 
             if (!locks.TryGetValue(data, out var lockObj))
@@ -188,18 +187,18 @@ internal static class CurlGlobal
             }
 
             // 回退：从指定目录复制 DLL
-            var local1 = Path.Combine(current_directory, "Assets", arch, "libcurl.dll");
-            if (!File.Exists(local1))
+            var local_dll_path = Path.Combine(current_directory, "Assets", arch, "libcurl.dll");
+            if (!File.Exists(local_dll_path))
             {
                 // Falls back to the assembly's directory when the base directory has no Assets
                 // folder.
                 var alt = Path.GetDirectoryName(asm.Location) ?? current_directory;
-                local1 = Path.Combine(alt, "Assets", arch, "libcurl.dll");
+                local_dll_path = Path.Combine(alt, "Assets", arch, "libcurl.dll");
             }
 
-            if (File.Exists(local1))
+            if (File.Exists(local_dll_path))
             {
-                File.Copy(local1, dll_path, true);
+                File.Copy(local_dll_path, dll_path, true);
             }
         }
         catch (Exception)

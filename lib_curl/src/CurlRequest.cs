@@ -46,10 +46,10 @@ public class CurlRequest : ECurl
         // bodyCallback writes to responseBody directly, so no userdata pointer is needed.
         curl_easy_setopt(easy, CURLOPT.WRITEDATA, IntPtr.Zero);
 
-        var CURLce = curl_easy_perform(easy);
+        var curl_code = curl_easy_perform(easy);
 
         var data_array = responseBody.ToArray();
-        return Response.response(CURLce, GetStatusCode(), GetDelayTime(), responseHeaders.ToString(), data_array);
+        return Response.response(curl_code, GetStatusCode(), GetDelayTime(), responseHeaders.ToString(), data_array);
     }
 
 
@@ -82,10 +82,10 @@ public class CurlRequest : ECurl
             // An explicit size lets binary data containing zero bytes be sent in full.
             curl_easy_setopt(easy, CURLOPT.POSTFIELDSIZE, postBytes.Length);
             // 执行请求
-            var CURLce = curl_easy_perform(easy);
+            var curl_code = curl_easy_perform(easy);
             // 读取响应体
             var data_array = responseBody.ToArray();
-            return Response.response(CURLce, GetStatusCode(), GetDelayTime(), responseHeaders.ToString(), data_array);
+            return Response.response(curl_code, GetStatusCode(), GetDelayTime(), responseHeaders.ToString(), data_array);
         }
         finally
         {
@@ -121,11 +121,11 @@ public class CurlRequest : ECurl
             curl_easy_setopt(easy, CURLOPT.POSTFIELDSIZE, putBytes.Length);
 
             // 执行请求
-            var CURLce = curl_easy_perform(easy);
+            var curl_code = curl_easy_perform(easy);
 
             // 读取响应体
             var data = responseBody.ToArray();
-            return Response.response(CURLce, GetStatusCode(), GetDelayTime(), responseHeaders.ToString(),data);
+            return Response.response(curl_code, GetStatusCode(), GetDelayTime(), responseHeaders.ToString(),data);
         }
         finally
         {

@@ -60,15 +60,15 @@ namespace lib_curl
 
         protected double GetDelayTime()
         {
-            long delay_milliseconds = 0;
-            int result = curl_easy_getinfo(easy, lib_curl.Model.CURLINFO.STARTTRANSFER_TIME_T, out delay_milliseconds);
+            long delay_microseconds = 0;
+            int result = curl_easy_getinfo(easy, CURLINFO.STARTTRANSFER_TIME_T, out delay_microseconds);
             if (result != 0)
             {
                 // A failed query reports zero delay.
                 return 0;
             }
             // A raw value of 1500 yields 1.5.
-            return delay_milliseconds / 1000.0;
+            return delay_microseconds / 1000.0;
         }
 
         /// <summary>

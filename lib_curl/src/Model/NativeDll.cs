@@ -20,8 +20,8 @@ namespace lib_curl.Model
         /// </summary>
         public const int CURLINFO_DOUBLE = 0x300000;
         /// <summary>
-        /// Info type base for C long results; on Windows a C long is 32 bits, so these fit the out
-        /// int overload.
+        /// Info type base for C long results; a C long is 32 bits on Windows but 64 on Linux, so
+        /// these are read through the out long overload.
         /// </summary>
         public const int CURLINFO_LONG = 0x200000;
         public const int CURLSHOPT_SHARE = 1;
@@ -30,10 +30,7 @@ namespace lib_curl.Model
         public const int CURL_LOCK_DATA_CONNECT = 5;
         public const int CURLOPT_DNS_SERVERS = 10211;
         public const int CURLOPT_NOSIGNAL = 99;
-        /// <summary>
-        /// Equals CURL_GLOBAL_SSL | CURL_GLOBAL_WIN32 (1 | 2).
-        /// </summary>
-        public const int CURL_GLOBAL_ALL = 3;
+        public const int CURL_GLOBAL_ALL = CURL_GLOBAL_SSL | CURL_GLOBAL_WIN32;
         public const int CURL_GLOBAL_SSL = 1;
         public const int CURL_GLOBAL_WIN32 = 2;
         public const int CURLSHOPT_LOCKFUNC = 3;
@@ -79,9 +76,9 @@ namespace lib_curl.Model
         public const int CURLOPT_XFERINFOFUNCTION = 20219;
         public const int CURLOPT_XFERINFODATA = 10057;
         /// <summary>
-        /// Equals 0x200002, the long base plus index 2; read with the out int overload on Windows.
+        /// The long base plus index 2.
         /// </summary>
-        public const int CURLINFO_RESPONSE_CODE = 2097154;
+        public const int CURLINFO_RESPONSE_CODE = 0x200002;
         /// <summary>
         /// Double variant of the time to first byte, in seconds.
         /// </summary>
