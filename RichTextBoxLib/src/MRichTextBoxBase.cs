@@ -44,8 +44,7 @@ namespace RichTextBoxLib
                 }
                 // The 'as string' cast yields null for any non-string payload, which the paste
                 // handler treats the same as an absent format.
-                var rs = Clipboard.GetData(RTF_FORMAT) as string;
-                return rs;
+                return Clipboard.GetData(RTF_FORMAT) as string;
             }
             catch
             {
@@ -86,17 +85,15 @@ namespace RichTextBoxLib
                 {
                     // A null image makes BitmapFrame.Create throw, and the catch below turns that
                     // into a null result.
-                    var imgs = Clipboard.GetImage();
+                    var image = Clipboard.GetImage();
                     // QualityLevel 100 is the encoder's top setting; the image is always
                     // re-encoded as JPEG whatever form it had on the clipboard.
                     var encoder = new JpegBitmapEncoder() { QualityLevel = 100 };
-                    using (var memStram = new MemoryStream())
+                    using (var memStream = new MemoryStream())
                     {
-                        encoder.Frames.Add(BitmapFrame.Create(imgs as BitmapSource));
-                        encoder.Save(memStram);
-                        var bit = memStram.ToArray();
-                        memStram.Close();
-                        return bit;
+                        encoder.Frames.Add(BitmapFrame.Create(image));
+                        encoder.Save(memStream);
+                        return memStream.ToArray();
                     }
                 }
             }

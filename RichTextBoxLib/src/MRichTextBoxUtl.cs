@@ -192,15 +192,14 @@ namespace RichTextBoxLib
                 insert_text_(str);
                 return;
             }
-            TextElementEnumerator? enumerator =
- StringInfo.GetTextElementEnumerator(str);
+            TextElementEnumerator enumerator = StringInfo.GetTextElementEnumerator(str);
             string tempstr = "";
-            while (enumerator?.MoveNext() == true)
+            while (enumerator.MoveNext())
             {
-                string s = enumerator?.Current?.ToString() ?? "";
+                string s = enumerator.Current?.ToString() ?? "";
                 if (s != "")
                 {
-                    if (Emoji.EmojiSource.isEmoji(s) == true)
+                    if (EmojiSource.isEmoji(s) == true)
                     {
                         insert_text_(tempstr);
                         tempstr = "";

@@ -152,15 +152,15 @@ namespace RichTextBoxLib.utility
             var type = getImageFileType(bytes);
             if (type == ImageType.GIF)
             {
-                return $"{utility.ImageUtility.GetBytesetMd5(bytes)}.gif";
+                return $"{GetBytesetMd5(bytes)}.gif";
             }
             if (type == ImageType.PNG)
             {
-                return $"{utility.ImageUtility.GetBytesetMd5(bytes)}.png";
+                return $"{GetBytesetMd5(bytes)}.png";
             }
             if (type == ImageType.JPG)
             {
-                return $"{utility.ImageUtility.GetBytesetMd5(bytes)}.jpg";
+                return $"{GetBytesetMd5(bytes)}.jpg";
             }
             return null;
         }

@@ -8,9 +8,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
-using System.Security.Policy;
-using System.Windows;
-using System.Windows.Media.Media3D;
 
 namespace RichTextBoxLib.utility
 {
